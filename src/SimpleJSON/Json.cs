@@ -58,8 +58,8 @@ namespace SimpleJSON
             return "\"" + Escape(m_Data) + "\"";
         }
         /// <summary>
-        /// Strings are quoted and escaped, numeric tags are written as their raw text, and any
-        /// other tag throws NotSupportedException.
+        /// Strings are quoted and escaped, numeric and boolean tags are written as their raw text,
+        /// and any other tag throws NotSupportedException.
         /// </summary>
         public override string ToJSON (int prefix)
         {
@@ -70,6 +70,7 @@ namespace SimpleJSON
                 case JSONBinaryTag.IntValue:
                 case JSONBinaryTag.DoubleValue:
                 case JSONBinaryTag.FloatValue:
+                case JSONBinaryTag.BoolValue:
                     return m_Data;
                 default:
                     throw new NotSupportedException("This shouldn't be here: " + Tag.ToString());
