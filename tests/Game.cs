@@ -44,7 +44,7 @@ public sealed class Game : IDisposable {
 
 	/// <summary>Runs simulated seconds of frames at once.</summary>
 	public static void Run(float seconds, float delta = 0.02f) {
-		for(var end = Time.time + seconds; Time.time < end;) {
+		for(var frames = Math.Ceiling(seconds / delta); frames > 0; frames--) {
 			Engine.Frame(delta);
 		}
 	}

@@ -50,7 +50,7 @@ namespace UnityEngine
 
 		internal bool Ready => routine.Current switch
 		{
-			WaitForSeconds wait => Time.time >= wait.until,
+			WaitForSeconds wait => Time.now >= wait.until,
 			WWW www => www.isDone,
 			_ => true,
 		};
@@ -85,8 +85,8 @@ namespace UnityEngine
 
 	public sealed class WaitForSeconds
 	{
-		internal readonly float until;
-		public WaitForSeconds(float seconds) { until = Time.time + seconds; }
+		internal readonly double until;
+		public WaitForSeconds(float seconds) { until = Time.now + seconds; }
 	}
 
 	public sealed class WaitForEndOfFrame { }
