@@ -25,7 +25,7 @@ public class GameServer
 		public int Number, Right;
 		public DateTime Sent;
 		public bool Pending, Over;
-		public List<int> Jokers = new List<int>();
+		public List<int> Jokers = new List<int>(), Removed = new List<int>();
 	}
 
 	const int Questions = 15, TokenPrice = 10;
@@ -177,8 +177,10 @@ public class GameServer
 			round.Jokers.Add(joker);
 			if (joker == 3)
 				return Answer(round, player, true, false);
-			var wrong = Enumerable.Range(0, 4).Where(i => i != round.Right).OrderBy(i => random.Next());
-			return new { remove = wrong.Take(joker == 1 ? 2 : 1) };
+			var remove = Enumerable.Range(0, 4).Where(i => i != round.Right && !round.Removed.Contains(i))
+				.OrderBy(i => random.Next()).Take(joker == 1 ? 2 : 1).ToList();
+			round.Removed.AddRange(remove);
+			return new { remove };
 		}
 		if (int.TryParse(f("answer"), out var answer) && answer >= 1 && answer <= 4)
 			return Answer(round, player, answer - 1 == round.Right, (DateTime.Now - round.Sent).TotalSeconds > answerSeconds + Grace);
@@ -191,6 +193,7 @@ public class GameServer
 		round.Number++;
 		round.Pending = true;
 		round.Sent = DateTime.Now;
+		round.Removed.Clear();
 		round.Right = random.Next(4);
 		int x = random.Next(1, 100), y = random.Next(1, 100);
 		var choices = Enumerable.Range(0, 4).Select(i => (x + y + i - round.Right).ToString()).ToArray();
