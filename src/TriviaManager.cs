@@ -170,6 +170,9 @@ public class TriviaManager : ManagerBase<TriviaManager> {
 
         // Sets the field, not the property, so no coroutine is stopped here.
         timerenabled = false;
+
+        // A server time-up ends the round without the animation that unlocks the answers.
+        WaitLock(false);
     }
 
 	Coroutine routine;
@@ -511,6 +514,9 @@ public class TriviaManager : ManagerBase<TriviaManager> {
 
     void CorrectAnswer(int Balance,int NewBalance,int NewToken)
     {
+        // Before GameDone, so that the last answer's values don't hold the bonus machine it starts.
+        ManagerBase<BonusManager>.Instance.Set(NewBalance, NewToken, true,5,false);
+
         // Index 14 is the fifteenth and last question.
         if (CurrentQuestionIndex == 14)
         {
@@ -530,8 +536,6 @@ public class TriviaManager : ManagerBase<TriviaManager> {
 
             StartCoroutine(ContinueTimerRoutine());
         }
-
-        ManagerBase<BonusManager>.Instance.Set(NewBalance, NewToken, true,5,false);
     }
 
 
