@@ -56,6 +56,13 @@ public class TriviaTests {
 		T.StartAfterLogin();
 		Game.Until(() => T.TimerScreen.activeSelf);
 		Assert.Matches("^1 dakika 3[89] saniye sonra TEKRAR DENE$", T.TotalTimerText.text);
+
+		// The server refuses a round before the wait is over: the error is shown, not sent again.
+		T.StartGame();
+		Game.Until(() => Game.Box.Panel.activeSelf);
+		Assert.Equal("Yeni tur için beklemelisin", Game.Box.MessageText.text);
+		Assert.True(Program.Tap("ok"));
+		Assert.All(ManagerBase<GameManager>.Instance.MenuButtons, b => Assert.True(b.interactable));
 	}
 
 	[Fact]
