@@ -274,7 +274,8 @@ public class TriviaManager : ManagerBase<TriviaManager> {
 
     public void Answer(int answer)
     {		
-		// Taps are ignored from the moment an answer is given until its animation ends.
+		// Taps are ignored from the moment an answer is given until its animation ends, or after a
+		// time-up until the next round.
 		if (!Locked) 
 		{
 			WaitLock(true);
