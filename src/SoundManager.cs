@@ -40,7 +40,11 @@ public class SoundManager : ManagerBase<SoundManager> {
 			source.volume = volume;
 		}
 
-        source.Play();
+        // A one-shot plays over what the source is playing instead of starting it again.
+        if (isOneShot)
+            source.PlayOneShot(source.clip);
+        else
+            source.Play();
 	}
 
 	public void Volume(string SoundName,float volume)

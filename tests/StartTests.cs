@@ -36,6 +36,9 @@ public class StartTests {
 		sound.Play("Correct", 0.5f);
 		Assert.True(correct.isPlaying);
 		Assert.Equal(0.5f, sound.GetVolume("Correct"));
+		Game.Run(0.5f);
+		sound.PlayOneShot("Correct");
+		Assert.Equal(0.5f, correct.time, 1);
 		sound.Volume("Correct", 0.25f);
 		Assert.Equal(0.25f, correct.volume);
 		sound.Stop("Correct");

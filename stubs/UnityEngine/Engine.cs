@@ -46,12 +46,21 @@ namespace UnityEngine
 		public static float volume = 1;
 	}
 
-	/// <summary>A sound with no device behind it: it keeps its volume and whether it plays.</summary>
+	public class AudioClip { }
+
+	/// <summary>
+	/// A sound with no device behind it: it keeps its volume, whether it plays and how far in it is.
+	/// Play starts the clip again from 0; a one-shot plays over it and leaves it as it is.
+	/// </summary>
 	public class AudioSource
 	{
+		public AudioClip clip;
 		public float volume = 1;
 		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
+		double started;
+		public float time => isPlaying ? (float)(Time.now - started) : 0;
+		public void Play() { isPlaying = true; started = Time.now; }
+		public void PlayOneShot(AudioClip clip) { }
 		public void Stop() { isPlaying = false; }
 	}
 
