@@ -11,7 +11,7 @@ public class Connection : MonoBehaviour {
 	public static string TriviaUrl = "https://bonusgame.example/api/v2/trivia/Trivia.php";
 	public static string cookie = String.Empty;
 
-	public void Login(string Username, string Password, Action<JSONNode> Completed) {
+	public void Login(string Username, string Password, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "login");
 		data.Add("username", Username);
@@ -19,8 +19,9 @@ public class Connection : MonoBehaviour {
 		
 		// Retry rule shared by every call below: if parsing the reply or running Completed throws
 		// while the reply text is not empty, the same request is sent again with the same
-		// arguments and no limit on attempts. Only an empty reply stops the retries and shows the
-		// connection error.
+		// arguments, at most Retries more times. An empty reply, or one more failure, shows the
+		// connection error. Plays and purchases are not sent again by default: the server may
+		// already have spent the token or the bonus for the first.
 		StartCoroutine(GetData(data, (WebData) => {
 			try {
 				// An exception thrown inside Completed also lands in the catch below and resends
@@ -29,8 +30,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					Login(Username, Password, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					Login(Username, Password, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -39,7 +40,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void CheckVersion(int Version, Action Success) {
+	public void CheckVersion(int Version, Action Success, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "version");
 		
@@ -62,8 +63,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					CheckVersion(Version, Success);
+				if(WebData != string.Empty && Retries > 0) {
+					CheckVersion(Version, Success, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -72,7 +73,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void LostPassword(string Username, Action<JSONNode> Completed) {
+	public void LostPassword(string Username, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "lostpassword");
 		data.Add("username", Username);
@@ -83,8 +84,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					LostPassword(Username, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					LostPassword(Username, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -93,7 +94,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void PlaySlot(string Username, string SessionID, Action<JSONNode> Completed) {
+	public void PlaySlot(string Username, string SessionID, Action<JSONNode> Completed, int Retries = 0) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "play");
 		data.Add("game", "slot");
@@ -106,9 +107,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					// Each retry is a new play request, not a repeat of reading the earlier reply.
-					PlaySlot(Username, SessionID, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					PlaySlot(Username, SessionID, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -117,7 +117,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void PlayWheel(string Username, string SessionID, Action<JSONNode> Completed) {
+	public void PlayWheel(string Username, string SessionID, Action<JSONNode> Completed, int Retries = 0) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "play");
 		data.Add("game", "wheel");
@@ -130,8 +130,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					PlayWheel(Username, SessionID, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					PlayWheel(Username, SessionID, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -140,7 +140,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void Register(string Username, string Password, string Name, string Surname, string TelCode, string Tel, Action<JSONNode> Completed) {
+	public void Register(string Username, string Password, string Name, string Surname, string TelCode, string Tel, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "register");
 		data.Add("username", Username);
@@ -156,8 +156,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					Register(Username, Password, Name, Surname, TelCode, Tel, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					Register(Username, Password, Name, Surname, TelCode, Tel, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -166,7 +166,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void CityAndTowns(Action<JSONNode> Completed) {
+	public void CityAndTowns(Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "citiesandtowns");
 		
@@ -176,8 +176,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					CityAndTowns(Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					CityAndTowns(Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -186,7 +186,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 
-	public void SetAddress(string Username, string Session, string City, string Town, string Address, Action<JSONNode> Completed) {
+	public void SetAddress(string Username, string Session, string City, string Town, string Address, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "setaddress");
 		data.Add("username", Username);
@@ -201,8 +201,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					SetAddress(Username, Session, City, Town, Address, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					SetAddress(Username, Session, City, Town, Address, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -211,7 +211,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void GetAddress(string Username, string Session, Action<JSONNode> Completed) {
+	public void GetAddress(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "getaddress");
 		data.Add("username", Username);
@@ -223,8 +223,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					GetAddress(Username, Session, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					GetAddress(Username, Session, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -233,7 +233,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void StartTrivia(string Username, string Session, Action<JSONNode> Completed) {
+	public void StartTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		// Trivia requests name their action with a flag key such as start, next, bonus, answer or
 		// getbalance instead of a method field.
@@ -247,8 +247,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					StartTrivia(Username, Session, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					StartTrivia(Username, Session, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -257,7 +257,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void GetNextTrivia(string Username, string Session, Action<JSONNode> Completed) {
+	public void GetNextTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("next", "true");
 		data.Add("username", Username);
@@ -269,8 +269,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					GetNextTrivia(Username, Session, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					GetNextTrivia(Username, Session, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -279,7 +279,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void JokerTrivia(string Username, string Session, int joker, Action<JSONNode> Completed) {
+	public void JokerTrivia(string Username, string Session, int joker, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		// The joker number is sent as its decimal string under the bonus key.
 		data.Add("bonus", joker.ToString());
@@ -292,8 +292,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					JokerTrivia(Username, Session, joker, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					JokerTrivia(Username, Session, joker, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -302,7 +302,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void GetTimeTrivia(string Username, string Session, Action<JSONNode> Completed) {
+	public void GetTimeTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("getbalance", "true");
 		data.Add("username", Username);
@@ -314,8 +314,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					GetTimeTrivia(Username, Session, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					GetTimeTrivia(Username, Session, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -324,7 +324,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void TriviaAnswer(string Username, string Session, int answer, Action<JSONNode> Completed) {
+	public void TriviaAnswer(string Username, string Session, int answer, Action<JSONNode> Completed, int Retries = 3) {
 		var data = new Dictionary<string, string>();
 		data.Add("answer", answer.ToString());
 		data.Add("username", Username);
@@ -336,8 +336,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					TriviaAnswer(Username, Session, answer, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					TriviaAnswer(Username, Session, answer, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -346,7 +346,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void BuyToken(string Username, string Session, int count, Action<JSONNode> Completed) {
+	public void BuyToken(string Username, string Session, int count, Action<JSONNode> Completed, int Retries = 0) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "bonus2token");
 		data.Add("count", count.ToString());
@@ -359,9 +359,8 @@ public class Connection : MonoBehaviour {
 			}
 			catch(Exception e) {
 				Debug.Log(WebData + " " + e.Message);
-				if(WebData != string.Empty) {
-					// A retry sends the same purchase request again with the same count.
-					BuyToken(Username, Session, count, Completed);
+				if(WebData != string.Empty && Retries > 0) {
+					BuyToken(Username, Session, count, Completed, Retries - 1);
 				}
 				else {
 					ConnectionError();
@@ -420,18 +419,18 @@ public class Connection : MonoBehaviour {
 			Completed(www.text);
 		}
 		else {
-			// The busy flag is cleared here only; the parse-failure path in each caller does not
-			// touch it.
-			BusyManager.IsBusy = false;
 			ConnectionError();
 		}
+		
+		www.Dispose();
 	}
 
 	/// <summary>
-	/// Opens the scene manager, then shows the message; confirming it reloads the currently loaded
-	/// scene, which drops any state held only in that scene.
+	/// Clears the busy flag, opens the scene manager, then shows the message; confirming it reloads
+	/// the currently loaded scene, which drops any state held only in that scene.
 	/// </summary>
 	private void ConnectionError() {
+		BusyManager.IsBusy = false;
 		ManagerBase<SceneManager>.Instance.Open();
 		MessageBox.Show("Sunucu ile bağlantınız kesildi. Lütfen tekrar deneyiniz.", () => {
 			#pragma warning disable 618

@@ -36,7 +36,7 @@ public class ConnectionTests {
 	public void AddressIsChosenFromTheCitiesAndKept() {
 		using var game = new Game();
 		Game.Login();
-		var city = Game.Reply(Connection.CityAndTowns)["cities"][1];
+		var city = Game.Reply(c => Connection.CityAndTowns(c))["cities"][1];
 		var town = city["towns"][2].Value;
 		Assert.Equal("ok", Game.Reply(c => Connection.SetAddress(Game.Username, Game.Data.Session, city["name"].Value, town, "Çiçek Sok. 3/5", c))["status"].Value);
 		var address = Game.Reply(c => Connection.GetAddress(Game.Username, Game.Data.Session, c));

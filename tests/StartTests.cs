@@ -90,16 +90,33 @@ public class StartTests {
 	}
 
 	[Fact]
-	public async Task AReplyThatIsNotJsonIsAskedForAgain() {
+	public async Task AReplyThatIsNotJsonIsAskedForAgainButNotForeverAndASpendingCallNotAtAll() {
 		using var game = new Game();
 		var calls = 0;
 		var server = WebApplication.Create();
 		server.Urls.Add("http://127.0.0.1:0");
-		server.MapPost("/api/v2/api.php", (HttpRequest r) => ++calls == 1 ? "<html>503</html>" : "{\"status\":\"ok\"}");
+		server.MapPost("/api/v2/api.php", (HttpRequest r) => ++calls == 2 ? "{\"status\":\"ok\"}" : "<html>503</html>");
 		server.Start();
 		Program.Connect(server.Urls.First());
 		Assert.Equal("ok", Game.Reply(c => Game.Data.Connection.LostPassword(Game.Username, c))["status"].Value);
 		Assert.Equal(2, calls);
+
+		// Later replies are all unreadable: a call is sent three more times, a play or a purchase only once.
+		foreach(var (sends, call) in new (int, System.Action)[] {
+			(4, () => Game.Data.Connection.LostPassword(Game.Username, r => { })),
+			(1, () => Game.Data.Connection.BuyToken(Game.Username, "s", 1, r => { })),
+			(1, () => Game.Data.Connection.PlaySlot(Game.Username, "s", r => { })),
+			(1, () => Game.Data.Connection.PlayWheel(Game.Username, "s", r => { })),
+		}) {
+			calls = 2;
+			BusyManager.IsBusy = true;
+			call();
+			Game.Until(() => Game.Box.Panel.activeSelf);
+			Assert.Equal(2 + sends, calls);
+			Assert.False(BusyManager.IsBusy);
+			Assert.StartsWith("Sunucu ile bağlantınız kesildi", Game.Box.MessageText.text);
+			Assert.True(Program.Tap("ok"));
+		}
 		await server.StopAsync();
 	}
 }

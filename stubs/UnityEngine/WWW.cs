@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		// Keeps no cookies of its own: the Cookie header the caller gives is the one sent.
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false });
@@ -27,11 +27,11 @@ namespace UnityEngine
 		{
 			try
 			{
-				var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new ByteArrayContent(postData) };
+				using var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new ByteArrayContent(postData) };
 				foreach (var header in headers)
 					if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
 						request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-				var response = await client.SendAsync(request);
+				using var response = await client.SendAsync(request);
 				foreach (var header in response.Headers.Concat(response.Content.Headers))
 					responseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
 				text = await response.Content.ReadAsStringAsync();
@@ -43,6 +43,9 @@ namespace UnityEngine
 				error = e.Message;
 			}
 		}
+
+		// The request and its reply are released as soon as the reply is read: nothing is left to free.
+		public void Dispose() { }
 	}
 
 	public class WWWForm
