@@ -1,5 +1,5 @@
 // Stand-in for the game's server: answers api/v2/api.php and api/v2/trivia/Trivia.php as
-// ../../../shared/DESIGN.md's protocol says, keeping accounts and trivia rounds in memory.
+// src/Connection.cs calls them, keeping accounts and trivia rounds in memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
