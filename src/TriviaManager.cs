@@ -456,13 +456,13 @@ public class TriviaManager : ManagerBase<TriviaManager> {
         // The countdown is paused during the request and resumed in the first callback.
         TimerEnabled = false;
 
-        ManagerBase<DataManager>.Instance.JokerTrivia(joker, (r) =>
+        ManagerBase<DataManager>.Instance.JokerTrivia(joker, (removed) =>
         {
             TimerEnabled = true;
             // Each index 0–3 blanks choice A–D.
-            foreach (var r1 in r)
+            foreach (var choice in removed)
             {
-                switch (r1)
+                switch (choice)
                 {
                     case 0:
                         GamePlayAText.text = string.Empty;
