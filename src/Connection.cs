@@ -10,8 +10,10 @@ public class Connection : MonoBehaviour {
 	public static string Url = "https://bonusgame.example/api/v2/api.php";
 	public static string TriviaUrl = "https://bonusgame.example/api/v2/trivia/Trivia.php";
 	public static string cookie = String.Empty;
+	// How many more times a call whose reply can't be read is sent, unless the call says otherwise.
+	public const int MaxRetries = 3;
 
-	public void Login(string Username, string Password, Action<JSONNode> Completed, int Retries = 3) {
+	public void Login(string Username, string Password, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "login");
 		data.Add("username", Username);
@@ -40,7 +42,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void CheckVersion(int Version, Action Success, int Retries = 3) {
+	public void CheckVersion(int Version, Action Success, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "version");
 		
@@ -73,7 +75,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void LostPassword(string Username, Action<JSONNode> Completed, int Retries = 3) {
+	public void LostPassword(string Username, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "lostpassword");
 		data.Add("username", Username);
@@ -140,7 +142,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void Register(string Username, string Password, string Name, string Surname, string TelCode, string Tel, Action<JSONNode> Completed, int Retries = 3) {
+	public void Register(string Username, string Password, string Name, string Surname, string TelCode, string Tel, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "register");
 		data.Add("username", Username);
@@ -166,7 +168,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void CityAndTowns(Action<JSONNode> Completed, int Retries = 3) {
+	public void CityAndTowns(Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "citiesandtowns");
 		
@@ -186,7 +188,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 
-	public void SetAddress(string Username, string Session, string City, string Town, string Address, Action<JSONNode> Completed, int Retries = 3) {
+	public void SetAddress(string Username, string Session, string City, string Town, string Address, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "setaddress");
 		data.Add("username", Username);
@@ -211,7 +213,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void GetAddress(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
+	public void GetAddress(string Username, string Session, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("method", "getaddress");
 		data.Add("username", Username);
@@ -233,7 +235,7 @@ public class Connection : MonoBehaviour {
 		}));
 	}
 	
-	public void StartTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
+	public void StartTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		// Trivia requests name their action with a flag key such as start, next, bonus, answer or
 		// getbalance instead of a method field.
@@ -257,7 +259,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void GetNextTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
+	public void GetNextTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("next", "true");
 		data.Add("username", Username);
@@ -279,7 +281,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void JokerTrivia(string Username, string Session, int joker, Action<JSONNode> Completed, int Retries = 3) {
+	public void JokerTrivia(string Username, string Session, int joker, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		// The joker number is sent as its decimal string under the bonus key.
 		data.Add("bonus", joker.ToString());
@@ -302,7 +304,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void GetTimeTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = 3) {
+	public void GetTimeTrivia(string Username, string Session, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("getbalance", "true");
 		data.Add("username", Username);
@@ -324,7 +326,7 @@ public class Connection : MonoBehaviour {
 		}, true));
 	}
 	
-	public void TriviaAnswer(string Username, string Session, int answer, Action<JSONNode> Completed, int Retries = 3) {
+	public void TriviaAnswer(string Username, string Session, int answer, Action<JSONNode> Completed, int Retries = MaxRetries) {
 		var data = new Dictionary<string, string>();
 		data.Add("answer", answer.ToString());
 		data.Add("username", Username);
